@@ -65,11 +65,12 @@ namespace UnityEngine
         // The last samples played up to the current position of the clip, zeros when stopped.
         public void GetOutputData(float[] samples, int channel)
         {
-            var position = (long)((Engine.Seconds - started) * clip?.frequency ?? 0);
+            var playing = sounding;
+            var position = playing ? (long)((Engine.Seconds - started) * clip.frequency) : 0;
             for (var i = 0; i < samples.Length; i++)
             {
                 var at = position - samples.Length + i;
-                samples[i] = sounding && at >= 0 ? clip.data[at % clip.samples * clip.channels + channel] : 0;
+                samples[i] = playing && at >= 0 ? clip.data[at % clip.samples * clip.channels + channel] : 0;
             }
         }
     }
