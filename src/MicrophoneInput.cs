@@ -23,8 +23,10 @@ public class MicrophoneInput : MonoBehaviour
         audio.loop = true;
         
         // Busy-waits until the device has written its first samples. Starting playback earlier
-        // would play an empty clip, and this loop blocks the frame if the device never starts.
-        while (!(Microphone.GetPosition(null) > 0)){}
+        // would play an empty clip. A device that writes nothing within a second (no device, or no
+        // permission) leaves recording off instead of blocking the frame.
+        var deadline = Time.realtimeSinceStartup + 1;
+        while (!(Microphone.GetPosition(null) > 0)){ if (Time.realtimeSinceStartup > deadline) return; }
         
         audio.Play();
 
@@ -33,8 +35,9 @@ public class MicrophoneInput : MonoBehaviour
 
     public void StopRecord()
     {
-        // Only stops loudness updates, while the microphone and playback keep running.
+        // Stops loudness updates and ends the device, while playback keeps running.
         this.isRecord = false;
+        Microphone.End(null);
     }
     
     void Update()

@@ -23,8 +23,7 @@ public class Share : MonoBehaviour
         var intentClass = new AndroidJavaClass("android.content.Intent");
         var intentObject = new AndroidJavaObject("android.content.Intent");
         intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
-        // Declares an image type even though only text is attached.
-        intentObject.Call<AndroidJavaObject>("setType", "image/*");
+        intentObject.Call<AndroidJavaObject>("setType", "text/plain");
         intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), text);
 
         var unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
@@ -40,6 +39,7 @@ public class Share : MonoBehaviour
         // Writes to the same name each time, so a later share overwrites the earlier PNG.
         var path = Application.persistentDataPath + "/" + filename + ".png";
         File.WriteAllBytes(path, bytes);
+        Destroy(texture);
 
         var intentClass = new AndroidJavaClass("android.content.Intent");
         var intentObject = new AndroidJavaObject("android.content.Intent");
@@ -76,6 +76,7 @@ public class Share : MonoBehaviour
 
         // The argument named path becomes the gallery description, and filename becomes the title.
         SaveImageToGallery(texture, filename, path);
+        Destroy(texture);
         GetComponent<AndroidExtras>().showToast(LanguageController.GetString("saved"));
     }
 
@@ -175,7 +176,7 @@ public class Share : MonoBehaviour
         else
         {
             // Reads the screen at the end of the next frame, once rendering has finished, into a
-            // new screen-sized texture. That texture is never destroyed.
+            // new screen-sized texture, which SaveAndShare destroys once written.
             Observable
                 .Take(Observable.EveryEndOfFrame(), 1)
                 .SelectMany<long, Texture2D>(_ => Observable.Return<Texture2D>(new Texture2D(Screen.width, Screen.height)))

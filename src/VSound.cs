@@ -24,6 +24,8 @@ public class VSound : MonoBehaviour
     private static int voices = 0;
 
     private AudioSource source;
+    // This source's share of voices, given back if it is destroyed while its plays wait.
+    private int playing;
 
     public static void Tap() { Play(TAP_CLIP_NAME); }
 
@@ -118,13 +120,16 @@ public class VSound : MonoBehaviour
         clips.Add(source.clip, GetComponent<VSound>());
         source.volume = volume;
         source.mute = mute;
-        clipsName.Add(source.clip.name, this);
+        // A second clip of the same name, as NewRandom may load from the root, keeps the first's
+        // name entry.
+        clipsName.TryAdd(source.clip.name, this);
     }
 
     private void OnDestroy()
     {
         clips.Remove(source.clip);
         clipsName.Remove(source.clip.name);
+        voices -= playing;
     }
 
     public static void Play (string clipName)
@@ -172,9 +177,11 @@ public class VSound : MonoBehaviour
         }
 
         // Each voice is released after one clip length, whether the play was a one-shot or a
-        // restart.
+        // restart, or by OnDestroy when the sound is destroyed first.
+        playing++;
         yield return new WaitForSeconds(source.clip.length);
 
+        playing--;
         voices--;
     }
 }

@@ -79,15 +79,22 @@ namespace UnityEngine
 
     public static class Microphone
     {
+        // The phone's input devices: the host empties it for a phone without a microphone.
+        public static string[] devices = { "Microphone" };
         static AudioClip clip;
         static double started;
 
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {
+            if (devices.Length == 0) return clip = null;
             started = Engine.Seconds;
             return clip = AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);
         }
 
-        public static int GetPosition(string deviceName) => (int)((Engine.Seconds - started) * clip.frequency % clip.samples);
+        public static void End(string deviceName) { clip = null; }
+
+        public static bool IsRecording(string deviceName) => clip != null;
+
+        public static int GetPosition(string deviceName) => clip == null ? 0 : (int)((Engine.Seconds - started) * clip.frequency % clip.samples);
     }
 }

@@ -109,6 +109,8 @@ namespace UnityEngine
     public static class Time
     {
         public static float time => (float)(Engine.Clock.Now - DateTimeOffset.MinValue).TotalSeconds;
+
+        public static float realtimeSinceStartup => (float)Engine.Seconds;
     }
 
     public class Object

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -124,8 +125,18 @@ public class GameModeTests : Scene
         Hear(i => i % 2 == 0 ? 0.25f : -0.25f);
         RunUntil(() => mode.microphone.loudness.Value == 25);
         mode.microphone.StopRecord();
+        Assert.False(Microphone.IsRecording(null));
         Hear(_ => 0.5f);
         Engine.Frame();
         Assert.Equal(25, mode.microphone.loudness.Value);
+    }
+
+    [Fact]
+    public void WithoutAMicrophoneTheGameScreenOpensWithRecordingOff()
+    {
+        mode.enabled = false;
+        Microphone.devices = new string[0];
+        Assert.True(Task.Run(() => mode.enabled = true).Wait(TimeSpan.FromSeconds(10)));
+        Assert.False(mode.microphone.isRecord);
     }
 }

@@ -48,5 +48,6 @@ public abstract class Scene : IDisposable
         Console.SetError(stderr);
         CultureInfo.CurrentUICulture = culture;
         Application.isEditor = false;
+        Microphone.devices = new[] { "Microphone" };
     }
 }

@@ -27,7 +27,7 @@ public class ShareTests : Scene
     public void TextShareStartsASendIntentWithTheText()
     {
         share.OnShareSimpleText("hi");
-        Assert.Contains(".startActivity(android.content.Intent.setAction(ACTION_SEND).setType(image/*).putExtra(EXTRA_TEXT, hi))", Printed(".startActivity("));
+        Assert.Contains(".startActivity(android.content.Intent.setAction(ACTION_SEND).setType(text/plain).putExtra(EXTRA_TEXT, hi))", Printed(".startActivity("));
     }
 
     [Fact]
