@@ -23,11 +23,11 @@ public class GameMode : MonoBehaviour
     public List<Sprite> fxBtnSpriteList;
 
     [Header("Параметры")] 
-    public Int32 numSnd = 0;
+    public int numSnd = 0;
     public BoolReactiveProperty isAuto;
     public BoolReactiveProperty isFx;
     
-    private Boolean[] isClickM;
+    private bool[] isClickM;
     private Truba truba;
     
     private CompositeDisposable disposable;
@@ -51,7 +51,7 @@ public class GameMode : MonoBehaviour
         
         // Holds three valve flags, so a trumpet with more than three buttons would index past the
         // end in the handlers below.
-        this.isClickM = new Boolean[3];
+        this.isClickM = new bool[3];
         for (var i = 0; i < truba.btnList.Count; i++)
         {
             // Copies the index so each handler keeps its own button rather than the loop's final
