@@ -178,8 +178,8 @@ public class Share : MonoBehaviour
             // Reads the screen at the end of the next frame, once rendering has finished, into a
             // new screen-sized texture, which SaveAndShare destroys once written.
             Observable
-                .Take(Observable.EveryEndOfFrame(), 1)
-                .SelectMany<long, Texture2D>(_ => Observable.Return<Texture2D>(new Texture2D(Screen.width, Screen.height)))
+                .EveryEndOfFrame().Take(1)
+                .SelectMany(_ => Observable.Return(new Texture2D(Screen.width, Screen.height)))
                 .Do(t => t.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0))
                 .Do(t => t.Apply())
                 .Subscribe(t => StartCoroutine(SaveAndShare(text, t, filename)));
@@ -195,8 +195,8 @@ public class Share : MonoBehaviour
         else
         {
             Observable
-                .Take(Observable.EveryEndOfFrame(), 1)
-                .SelectMany<long, Texture2D>(_ => Observable.Return<Texture2D>(new Texture2D(Screen.width, Screen.height)))
+                .EveryEndOfFrame().Take(1)
+                .SelectMany(_ => Observable.Return(new Texture2D(Screen.width, Screen.height)))
                 .Do(t => t.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0))
                 .Do(t => t.Apply())
                 .Subscribe(t => StartCoroutine(Save(path, t, filename)));
