@@ -89,9 +89,8 @@ public class Share : MonoBehaviour
         {
             using (var contentResolver = Activity.Call<AndroidJavaObject>("getContentResolver"))
             {
-                AndroidJavaObject javaObject = Texture2DToAndroidBitmap(texture2D);
-                var url = mediaClass.CallStatic<string>("insertImage", contentResolver, javaObject, title, description);
-                return url;
+                AndroidJavaObject bitmap = Texture2DToAndroidBitmap(texture2D);
+                return mediaClass.CallStatic<string>("insertImage", contentResolver, bitmap, title, description);
             }
         }
     }
