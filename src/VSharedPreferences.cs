@@ -8,26 +8,19 @@ public class VSharedPreferences : MonoBehaviour
 	private AndroidJavaObject activity;
 	private AndroidJavaClass clazz;
     
-    public VSharedPreferences()
-    {
-
-    }
-
     /// <summary>
     /// Must be called before getPreferences, which otherwise uses null Java objects.
     /// </summary>
     public void init()
     {
-	    AndroidJavaClass unity41 = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-	    activity = unity41.GetStatic<AndroidJavaObject>("currentActivity");
+	    AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+	    activity = unity.GetStatic<AndroidJavaObject>("currentActivity");
 	    clazz = new AndroidJavaClass("com.nv.mylibrary.Clazz");
     }
     
     public string getPreferences(string key)
     {
-        string value = clazz.CallStatic<string>("getVar", activity, key);
-
-        return value;
+        return clazz.CallStatic<string>("getVar", activity, key);
     }
 
 }
