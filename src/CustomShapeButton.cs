@@ -23,7 +23,7 @@ public class CustomShapeButton : MonoBehaviour, ICanvasRaycastFilter
         _sprite = _image.sprite;
         var rt = (RectTransform)transform;
         Vector2 localPos;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(transform as RectTransform, sp, eventCamera, out localPos);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(rt, sp, eventCamera, out localPos);
         // Moves the point from pivot-relative to bottom-left-relative coordinates. For example, a
         // 100-wide rect with pivot 0.5 turns local x = -50 into 0.
         var posInRect = new Vector2( localPos.x + rt.pivot.x * rt.rect.width, localPos.y + rt.pivot.y * rt.rect.height);
